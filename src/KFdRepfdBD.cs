@@ -440,6 +440,7 @@ namespace KFdRepfdBD
             this.g_valueB = valueB;
 
             com = new ServiceWrapper<IKFdRepfdWCF>(valueA, valueB).Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
 
 
