@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Remoting;
@@ -15,17 +13,8 @@ using Xunit;
 public class KFdRepfdTests : IDisposable
 {
     const string Inactivity = "El tiempo de inactividad ha sido superado";
-    static readonly int Port = FreePort();
+    const int Port = 18790;
     ServiceHost host = AppServerStandIn.Open(Port);
-
-    static int FreePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
 
     public void Dispose()
     {
