@@ -34,7 +34,7 @@ class Program
         Show("ActualizarSalidas", () => { client.ActualizarSalidas("PRG01"); return "done"; });
         Show("BuscarPathProgramaArreglo", () => { client.BuscarPathProgramaArreglo(new object[] { "PRG01", "PRG02" }, "-x", "U", args[2], out output); return output; });
         Show("GenerarRMT", () => client.GenerarRMT(new object[] { "r1", "r2" }));
-        Show("AS_ApplyUpdates", () => client.AS_ApplyUpdates("clientes", new byte[] { 1, 2, 3 }, 0, out count, ref owner) + " errors " + count);
+        Show("AS_ApplyUpdates", () => client.AS_ApplyUpdates("clientes", new byte[] { 1, 2, 3 }, 0, out count, ref owner).GetType().Name + " errors " + count);
         Show("AS_GetRecords", () => BitConverter.ToString((byte[])client.AS_GetRecords("clientes", -1, out count, 0, "select * from clientes", ref parameters, ref owner)) + " recs " + count + " owner " + owner);
         Show("AS_GetProviderNames", () => client.AS_GetProviderNames());
         Show("AS_GetParams", () => client.AS_GetParams("clientes", ref owner));
