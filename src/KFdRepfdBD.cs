@@ -431,7 +431,7 @@ namespace KFdRepfdBD
 
         /// <summary>
         /// Saves the address pair for later reconnects and replaces the channel; the previous
-        /// channel is not closed here.
+        /// channel is aborted, as it may be broken and is not used again.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -439,6 +439,10 @@ namespace KFdRepfdBD
             this.g_valueA = valueA;
             this.g_valueB = valueB;
 
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKFdRepfdWCF>(valueA, valueB).Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
         }

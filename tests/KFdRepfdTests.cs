@@ -41,6 +41,11 @@ public class KFdRepfdTests : IDisposable
         return Connect("ana", out result, out dataOut, out error);
     }
 
+    static ICommunicationObject Channel(KFdRepfd client)
+    {
+        return (ICommunicationObject)typeof(KFdRepfd).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+    }
+
     [Fact]
     public void ProgramLogin_returns_the_user_or_the_servers_refusal()
     {
@@ -155,11 +160,13 @@ public class KFdRepfdTests : IDisposable
     {
         KFdRepfd sql = LoggedIn(), records = LoggedIn(), execute = LoggedIn(), generic = LoggedIn(), date = LoggedIn();
         sql.AsignaEmpresa(new object[] { "EMP01" });
+        ICommunicationObject dropped = Channel(sql);
         RestartHost();
 
         object dataOut; string error;
         Assert.Equal(0, sql.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
         Assert.Equal(new object[] { null, "select 1" }, (object[])dataOut);
+        Assert.Equal(CommunicationState.Closed, dropped.State);
 
         int recsOut;
         object parameters = "p", owner = null;
@@ -190,7 +197,7 @@ public class KFdRepfdTests : IDisposable
         Assert.Contains("ObjectDisposedException", Assert.Throws<COMException>(() => client.BuscarFechaServidor()).Message);
 
         KFdRepfd faulted = LoggedIn();
-        ICommunicationObject channel = (ICommunicationObject)typeof(KFdRepfd).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(faulted);
+        ICommunicationObject channel = Channel(faulted);
         // Mono's channel never faults on its own: fault the channel behind the proxy as WCF does.
         RealProxy proxy = RemotingServices.GetRealProxy(channel);
         object inner = proxy.GetType().GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy);

@@ -4,7 +4,7 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Opens a channel of contract T to the app server at net.tcp://{valueA}:{valueB}/{name of T},
-    /// valueA being the server's host name and valueB its TCP port.
+    /// valueA being the server's host name and valueB its TCP port; the factory is released when the channel closes.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -15,6 +15,7 @@ namespace KactusDiscovery
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
             Channel = factory.CreateChannel();
+            ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
         }
     }
 }
