@@ -43,7 +43,7 @@ namespace KFdRepfdBD
         /// User-facing text shown for timeouts and, in some methods, for connection loss, telling
         /// the user the inactivity limit was exceeded and to sign in again.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         private Object g_data_in;
         private Object g_data_out;
@@ -236,7 +236,7 @@ namespace KFdRepfdBD
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -262,7 +262,7 @@ namespace KFdRepfdBD
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -289,7 +289,7 @@ namespace KFdRepfdBD
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -314,7 +314,7 @@ namespace KFdRepfdBD
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -340,7 +340,7 @@ namespace KFdRepfdBD
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -416,11 +416,11 @@ namespace KFdRepfdBD
             {
                 // Generic does not reconnect; both connection loss and timeout are reported as the
                 // inactivity message prefixed by the exception type name.
-                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + InactivityMessage);
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -491,11 +491,11 @@ namespace KFdRepfdBD
             {
                 // The type name and the inactivity message are joined by two spaces in these
                 // methods, while the earlier methods join them with none.
-                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -517,11 +517,11 @@ namespace KFdRepfdBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -548,11 +548,11 @@ namespace KFdRepfdBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -575,11 +575,11 @@ namespace KFdRepfdBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -603,11 +603,11 @@ namespace KFdRepfdBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tex)
             {
-                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
