@@ -75,16 +75,16 @@ namespace KFdRepfdBD
         {
             try
             {
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result from the service is returned as DBNull so the COM caller receives
                 // an empty variant instead of a null reference.
-                if (a == null)
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return a;
+                    return result;
                 }
             }
             catch (System.ServiceModel.FaultException fex)
@@ -99,30 +99,30 @@ namespace KFdRepfdBD
                 // retry throws.
                 InicializaServer();
 
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (a == null)
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return a;
+                    return result;
                 }
             }
             catch (System.TimeoutException tex)
             {
                 InicializaServer();
 
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (a == null)
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return a;
+                    return result;
                 }
             }
             catch (System.Exception ex)
@@ -355,10 +355,10 @@ namespace KFdRepfdBD
                 // The raw login payload is kept before the call so InicializaServer can replay it
                 // after a reconnect, even if this login itself then fails.
                 g_data_in = p_data_in;
-                System.Object[] g_Data_in = (System.Object[])p_data_in;
-                System.Object[] g_DataOUT;
-                int Result = com.ProgramLogin(g_Data_in, out g_DataOUT, out p_txtError);
-                p_data_out = g_DataOUT;
+                System.Object[] DataIN = (System.Object[])p_data_in;
+                System.Object[] DataOUT;
+                int Result = com.ProgramLogin(DataIN, out DataOUT, out p_txtError);
+                p_data_out = DataOUT;
                 return Result;
             }
             catch (System.ServiceModel.FaultException fex)
