@@ -153,7 +153,7 @@ namespace KFdRepfdBD
 
             // Any non-array value, including a plain scalar, is wrapped as a one-element array
             // because the service contract takes object[] for Params.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 param = (object[])Params;
             }
@@ -478,8 +478,7 @@ namespace KFdRepfdBD
         {
             try
             {
-                System.DateTime Fecha = com.BuscarFechaServidor();
-                return Fecha;
+                return com.BuscarFechaServidor();
             }
 
 
@@ -565,9 +564,7 @@ namespace KFdRepfdBD
             try
             {
                 System.Object[] DataIN = (System.Object[])pDataIN;
-
-                int vrer = com.GenerarRMT(DataIN);
-                return vrer;
+                return com.GenerarRMT(DataIN);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -620,9 +617,7 @@ namespace KFdRepfdBD
             try
             {
                 System.Object[] DataIN = (System.Object[])pDataIN;
-                // The five-slot array is discarded, because the out parameter of the service call
-                // replaces it.
-                System.Object[] DataOUT = new Object[5];
+                System.Object[] DataOUT;
                 int Retorno = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
                 pDataOUT = DataOUT;
                 return Retorno;
@@ -640,7 +635,7 @@ namespace KFdRepfdBD
                 // the general handler.
                 InicializaServer();
                 System.Object[] DataIN = (System.Object[])pDataIN;
-                System.Object[] DataOUT = new Object[5];
+                System.Object[] DataOUT;
                 int Retorno = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
                 pDataOUT = DataOUT;
                 return Retorno;
@@ -649,7 +644,7 @@ namespace KFdRepfdBD
             {
                 InicializaServer();
                 System.Object[] DataIN = (System.Object[])pDataIN;
-                System.Object[] DataOUT = new Object[5];
+                System.Object[] DataOUT;
                 int Retorno = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
                 pDataOUT = DataOUT;
                 return Retorno;
