@@ -207,8 +207,8 @@ namespace KFdRepfdBD
 
             object[] Datos;
             // DBNull is replaced by a one-element array holding ""; any other non-array value
-            // fails the cast and is reported through the general exception handler as a COM
-            // exception.
+            // fails the cast, which stands before the try, and reaches the caller as an
+            // InvalidCastException.
             if (!(Data is System.DBNull))
             {
                 Datos = (object[])Data;
